@@ -39,9 +39,16 @@ namespace iDEALXBRLGenerationService
 
 
                 // The synchronous pass runs on a thread-pool thread. An exception escaping it, for
-                // example from the status query or path building outside the try blocks, ends the
-                // loop.
-                await Task.Run(GenarateInstnceDoc);
+                // example from the status query or path building outside the try blocks, is logged
+                // and the next cycle tries again.
+                try
+                {
+                    await Task.Run(GenarateInstnceDoc);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex, "Worker GenarateInstnceDoc failed at: {time}", DateTimeOffset.Now);
+                }
                 _logger.LogInformation("Worker GenarateInstnceDoc done at: {time}", DateTimeOffset.Now);
 
                 // Waits 30 seconds after each pass finishes, so passes never overlap. On shutdown

@@ -84,6 +84,18 @@ namespace XbrlGenerationService.Tests
         }
 
         [Fact]
+        public async Task HostedWorkerKeepsRunningWhenDatabaseCannotBeOpened()
+        {
+            Environment.SetEnvironmentVariable("ConnectionString", "Data Source=" + strRoot + "missing/test.db");
+            Worker objWorker = new Worker(NullLogger<Worker>.Instance);
+            await objWorker.StartAsync(CancellationToken.None);
+            await Task.WhenAny(objWorker.ExecuteTask, Task.Delay(3000));
+
+            Assert.False(objWorker.ExecuteTask.IsCompleted);
+            await objWorker.StopAsync(CancellationToken.None);
+        }
+
+        [Fact]
         public void StagingCheckStopsForm1009OnBlankValue()
         {
             Submit(1009, "Stage", false, "<Row RowNo=\"1\" Code=\"Borrower\" Value=\"Alpha\"/><Row RowNo=\"2\" Code=\"Borrower\" Value=\" \"/>");
