@@ -43,7 +43,7 @@ namespace iDEALXBRLGenerationService
                 // and the next cycle tries again.
                 try
                 {
-                    await Task.Run(GenarateInstnceDoc);
+                    await Task.Run(GenerateInstanceDoc);
                 }
                 catch (Exception ex)
                 {
@@ -72,7 +72,7 @@ namespace iDEALXBRLGenerationService
         /// validation, instance generation, duplicate and XBRL validation, then rendering. A status
         /// code is recorded at each stopping point.
         /// </summary>
-        public void GenarateInstnceDoc()
+        public void GenerateInstanceDoc()
         {
             XDocument xele = null;
             DateTime DTTempRptDate;
@@ -255,7 +255,7 @@ namespace iDEALXBRLGenerationService
                         throw new Exception("Reporting Date is not in a Correct Format,Please enter Reporting Date in yyyy-MM-dd");
                     }
 
-                    //Update Date value, into Metadata Params list for metadata value replcing, since only date part for reporting date will change and Time part will remain unchanged
+                    //Update Date value, into Metadata Params list for metadata value replacing, since only date part for reporting date will change and Time part will remain unchanged
                     foreach (ClsParameters Param in LstParams)
                     {
                         // Only the ReportingDate parameter is rewritten, from yyyy-MM-dd to
@@ -292,7 +292,7 @@ namespace iDEALXBRLGenerationService
                         ClsValidateStaging Valid = new ClsValidateStaging();
                         int intstageResult = 0;
 
-                        intstageResult = Valid.FnValidateStagging(Ins.FormId, strInpErrorFile, strrepin, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
+                        intstageResult = Valid.FunPubValidateStaging(Ins.FormId, strInpErrorFile, strrepin, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
                         if (intstageResult == 1)
                         {
                             Ins.FunPubUpdateErrorFile(strInpErrorFile, Ins.FormId, Ins.DTC, 3);
@@ -554,7 +554,7 @@ namespace iDEALXBRLGenerationService
         }
 
         /// <summary>
-        /// Gnerate Instance Document
+        /// Generate Instance Document
         /// </summary>
         private string GenerateInstance(ClsReturn objReturn, DateTime DTC, ClsBankDetailModel ObjClsBankDetailModel, string inputPath, DateTime DTTempRptDate)
         {

@@ -44,7 +44,7 @@ namespace XbrlGenerationService.Tests
 
         private static ClsInstanceLog Run()
         {
-            new Worker(NullLogger<Worker>.Instance).GenarateInstnceDoc();
+            new Worker(NullLogger<Worker>.Instance).GenerateInstanceDoc();
             return new ClsInstanceLog().SelectAllInstanceStatus().Single();
         }
 

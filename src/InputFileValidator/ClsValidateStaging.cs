@@ -14,7 +14,7 @@ namespace InputFileValidator
         /// Returns 0 when the Data rows have no error. Else writes the errors to
         /// strFolder + strErrorFileName and returns 1 when any is Mandatory, else 2.
         /// </summary>
-        public int FnValidateStagging(int FormId, string strErrorFileName, string strFolder, string strReportingDate, string strInputPath)
+        public int FunPubValidateStaging(int FormId, string strErrorFileName, string strFolder, string strReportingDate, string strInputPath)
         {
             List<ClsErrorDes> lstErrors = ClsValidate.FunPubValidateRows(strInputPath);
             if (lstErrors.Count == 0)
