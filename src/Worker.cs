@@ -310,7 +310,7 @@ namespace iDEALXBRLGenerationService
                     switch (Ins.FormId)
                     {
                         case 1007:
-                            ItemError = ClsValidate.FunPriValidate1007(Ins.FormId, strInputFilePath); break;
+                            ItemError = ClsValidate.FunPubValidate1007(Ins.FormId, strInputFilePath); break;
                     }
                     if (ItemError.Count > 0)
                     {
@@ -493,12 +493,12 @@ namespace iDEALXBRLGenerationService
                     // 10.
                     if (Ins.FormId == 1009 || Ins.FormId == 1007 || Ins.FormId == 1039 || Ins.FormId == 1021)
                     {
-                        strRenderer = new ClsRendererLarge().FunPriGetRender(Ins.FormId, Config.Get("RepositoryPath") + Config.Get("InstancePath")
+                        strRenderer = new ClsRendererLarge().FunPubGetRender(Ins.FormId, Config.Get("RepositoryPath") + Config.Get("InstancePath")
                                                                     + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString() + strFileName);
                     }
                     else
                     {
-                        strRenderer = new ClsRenderer().FunPriGetRender(Ins.FormId, Config.Get("RepositoryPath") + Config.Get("InstancePath")
+                        strRenderer = new ClsRenderer().FunPubGetRender(Ins.FormId, Config.Get("RepositoryPath") + Config.Get("InstancePath")
                                                                    + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString() + strFileName);
                     }
 
@@ -580,7 +580,7 @@ namespace iDEALXBRLGenerationService
                 objCreateInstanceCRILC.PropPubStrBankCode = ObjClsBankDetailModel.PropPubStrBankCode.ToString();
                 objCreateInstanceCRILC.PropPubStrBankName = ObjClsBankDetailModel.PropPubStrBankName;
                 objCreateInstanceCRILC.PropPubStrInstanceNameSpace = objReturn.PropPubStrInstanceNameSpace;
-                objCreateInstanceCRILC.PropPubStrReturnId = objReturn.PropPubIntId;
+                objCreateInstanceCRILC.PropPubIntReturnId = objReturn.PropPubIntId;
                 objCreateInstanceCRILC.PropPubStrSchemaRef = objReturn.PropPubStrHref;
                 objCreateInstanceCRILC.PropPubStrTaxonomyNameSpace = objReturn.PropPubStrTaxonomyNameSpace;
                 objCreateInstanceCRILC.PropPubStrVersion = objReturn.PropPubStrVersion;
@@ -619,7 +619,7 @@ namespace iDEALXBRLGenerationService
                 Instance.PropPubStrBankCode = ObjClsBankDetailModel.PropPubStrBankCode.ToString();
                 Instance.PropPubStrBankName = ObjClsBankDetailModel.PropPubStrBankName;
                 Instance.PropPubStrInstanceNameSpace = objReturn.PropPubStrInstanceNameSpace;
-                Instance.PropPubStrReturnId = objReturn.PropPubIntId;
+                Instance.PropPubIntReturnId = objReturn.PropPubIntId;
                 Instance.PropPubStrSchemaRef = objReturn.PropPubStrHref;
                 Instance.PropPubStrTaxonomyNameSpace = objReturn.PropPubStrTaxonomyNameSpace;
                 Instance.PropPubStrVersion = objReturn.PropPubStrVersion;

@@ -18,7 +18,7 @@ namespace CommonClass
         public string PropPubStrBankCode { get; set; }
         public string PropPubStrBankName { get; set; }
         public string PropPubStrInstanceNameSpace { get; set; }
-        public int PropPubStrReturnId { get; set; }
+        public int PropPubIntReturnId { get; set; }
         public string PropPubStrSchemaRef { get; set; }
         public string PropPubStrTaxonomyNameSpace { get; set; }
         public string PropPubStrVersion { get; set; }

@@ -14,7 +14,7 @@ namespace CommonClass
         /// <summary>
         /// Writes the workbook, creating the folder, and returns its file name.
         /// </summary>
-        public string FunPriGetRender(int FormId, string strInstancePath)
+        public string FunPubGetRender(int FormId, string strInstancePath)
         {
             XElement objRoot = XDocument.Load(strInstancePath).Root;
             string strFolder = Config.Get("RepositoryPath") + Config.Get("RenderPath") + FormId.ToString() + Path.DirectorySeparatorChar.ToString();

@@ -10,7 +10,7 @@ namespace InputFileValidator
     /// </summary>
     public class ClsValidate
     {
-        public static List<ClsErrorDes> FunPriValidate1007(int FormId, string strInputPath)
+        public static List<ClsErrorDes> FunPubValidate1007(int FormId, string strInputPath)
         {
             return FunPubValidateRows(strInputPath);
         }
