@@ -74,15 +74,15 @@ namespace iDEALXBRLGenerationService
         /// </summary>
         public void GenerateInstanceDoc()
         {
-            XDocument xele = null;
+            XDocument objStagingDoc = null;
             DateTime DTTempRptDate;
-            IEnumerable<ClsInstanceLog> ar = new ClsInstanceLog()
+            IEnumerable<ClsInstanceLog> objPendingLogs = new ClsInstanceLog()
                 .SelectAllInstanceStatus()
             .Where(x => x.Status == 0);
             // Every path through this loop body ends in return, so one call handles at most the
             // first pending submission (Status 0). The others wait for a later cycle of
             // ExecuteAsync.
-            foreach (ClsInstanceLog Ins in ar)
+            foreach (ClsInstanceLog Ins in objPendingLogs)
             {
 
                 string strInputFilePath = Config.Get("RepositoryPath") + Config.Get("InputFolderPath") + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString()
@@ -107,7 +107,7 @@ namespace iDEALXBRLGenerationService
                     {
                         throw new Exception("Input File Path does not exist!");
                     }
-                    xele = XDocument.Load(strInputFilePath);
+                    objStagingDoc = XDocument.Load(strInputFilePath);
 
 
                     // PDR2 returns take the bank code from the input "Row" whose Code is
@@ -117,9 +117,9 @@ namespace iDEALXBRLGenerationService
                     if (objReturn.PropPubStrName.Contains("PDR2"))
                     {
                         objBankDetailModel = new ClsBankDetailModel();
-                        if (xele.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").Count() > 0)
+                        if (objStagingDoc.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").Count() > 0)
                         {
-                            objBankDetailModel.PropPubStrBankCode = xele.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").
+                            objBankDetailModel.PropPubStrBankCode = objStagingDoc.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").
                                                                       First().Attribute("Value").Value;
                         }
                         else
@@ -133,7 +133,7 @@ namespace iDEALXBRLGenerationService
                         objBankDetailModel = new ClsBankDetailModel().FunPubSelectBankDetail();
                     }
 
-                    StagingList = new ClsStaging().FunPubSelectAllMetadata(xele);
+                    StagingList = new ClsStaging().FunPubSelectAllMetadata(objStagingDoc);
                     // Only the first metadata row for this form is used. When there is none, both
                     // field lists below are skipped and no parameters are collected.
                     IEnumerable<ClsMetadataWS> ret = new ClsMetadataWS().FunPubSelectAll().Where(a => a.PropPubIntReturnId == Ins.FormId);
@@ -288,11 +288,11 @@ namespace iDEALXBRLGenerationService
                         objReturn = new ClsReturn().FunPubSelect(Ins.FormId);
                         string strInpErrorFile = objReturn.PropPubStrName + "_" + new ClsBankDetailModel().FunPubSelectBankDetail().PropPubStrBankCode + "_"
                                                    + Ins.ReportingDate.ToString("dd-MMM-yyyy") + "_" + DateTime.Now.ToString("dd-MM-yy_hh-mm-ss_") + "XBRLError.xml";
-                        string strrepin = Config.Get("RepositoryPath") + Config.Get("InstancePath") + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString();
-                        ClsValidateStaging Valid = new ClsValidateStaging();
+                        string strInstanceFolder = Config.Get("RepositoryPath") + Config.Get("InstancePath") + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString();
+                        ClsValidateStaging objValidateStaging = new ClsValidateStaging();
                         int intstageResult = 0;
 
-                        intstageResult = Valid.FunPubValidateStaging(Ins.FormId, strInpErrorFile, strrepin, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
+                        intstageResult = objValidateStaging.FunPubValidateStaging(Ins.FormId, strInpErrorFile, strInstanceFolder, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
                         if (intstageResult == 1)
                         {
                             Ins.FunPubUpdateErrorFile(strInpErrorFile, Ins.FormId, Ins.DTC, 3);
@@ -416,24 +416,24 @@ namespace iDEALXBRLGenerationService
                         strFile = objDI + Path.DirectorySeparatorChar.ToString() + Files[0].Name;
                         new ClsContextIdGenerator().FunReadInstance(strPath, strFile);
 
-                        DirectoryInfo d = new DirectoryInfo(Config.Get("RepositoryPath") + Config.Get("InstancePath") + Ins.FormId.ToString());
+                        DirectoryInfo objInstanceDir = new DirectoryInfo(Config.Get("RepositoryPath") + Config.Get("InstancePath") + Ins.FormId.ToString());
                         // The generated file is renamed to "<name>_iDEAL.xml", and a
                         // "<name>*_modified.xml" file beside it is moved into the original name.
                         // The duplicate check, validation and rendering below therefore read the
                         // modified copy. File.Move throws if the target already exists, and that
                         // failure is recorded with status 8.
-                        if (File.Exists(strPath)) { File.Move(strPath, d + Path.DirectorySeparatorChar.ToString() + Path.GetFileNameWithoutExtension(strPath) + "_iDEAL.xml"); }
+                        if (File.Exists(strPath)) { File.Move(strPath, objInstanceDir + Path.DirectorySeparatorChar.ToString() + Path.GetFileNameWithoutExtension(strPath) + "_iDEAL.xml"); }
 
-                        FileInfo[] objDI1 = d.GetFiles(Path.GetFileNameWithoutExtension(strPath) + "*_modified.xml");
-                        string strFileN = string.Empty;
-                        if (objDI1.Count() > 0)
+                        FileInfo[] objModifiedFiles = objInstanceDir.GetFiles(Path.GetFileNameWithoutExtension(strPath) + "*_modified.xml");
+                        string strModifiedFile = string.Empty;
+                        if (objModifiedFiles.Count() > 0)
                         {
 
-                            strFileN = d + Path.DirectorySeparatorChar.ToString() + objDI1[0].Name;
+                            strModifiedFile = objInstanceDir + Path.DirectorySeparatorChar.ToString() + objModifiedFiles[0].Name;
 
-                            if (File.Exists(strFileN))
+                            if (File.Exists(strModifiedFile))
                             {
-                                File.Move(strFileN, d + Path.DirectorySeparatorChar.ToString() + Path.GetFileNameWithoutExtension(strPath) + ".xml");
+                                File.Move(strModifiedFile, objInstanceDir + Path.DirectorySeparatorChar.ToString() + Path.GetFileNameWithoutExtension(strPath) + ".xml");
                             }
 
                         }
@@ -449,27 +449,27 @@ namespace iDEALXBRLGenerationService
                         return;
 
                     }
-                    ClsValidationReturnStatus FileName = new ClsValidationReturnStatus();
+                    ClsValidationReturnStatus objValidationStatus = new ClsValidationReturnStatus();
                     // The return's large-validator flag picks the validator. Either way, a
                     // reported error ends the submission with status 8 and the validator's error
                     // file name.
                     if (objReturn.PropPubBoolIsLargeValidator)
                     {
-                        FileName = new ClsValidateInstanceWithLGV().FunPubValidateInstance(Config.Get("RepositoryPath") + Config.Get("InstancePath") + objReturn.PropPubIntId.ToString()
+                        objValidationStatus = new ClsValidateInstanceWithLGV().FunPubValidateInstance(Config.Get("RepositoryPath") + Config.Get("InstancePath") + objReturn.PropPubIntId.ToString()
                                                                              + Path.DirectorySeparatorChar.ToString() + strFileName, objReturn);
                     }
                     else
                     {
-                        FileName = new ClsValidateInstance().FunPubValidateInstance(Config.Get("RepositoryPath") + Config.Get("InstancePath") + objReturn.PropPubIntId.ToString()
+                        objValidationStatus = new ClsValidateInstance().FunPubValidateInstance(Config.Get("RepositoryPath") + Config.Get("InstancePath") + objReturn.PropPubIntId.ToString()
                     + Path.DirectorySeparatorChar.ToString() + strFileName, objReturn);
                     }
-                    if (FileName.IsHasError)
+                    if (objValidationStatus.IsHasError)
                     {
-                        new ClsInstanceLog().FunPubUpdateErrorFile(FileName.StrErrorFileName, Ins.FormId, Ins.DTC, 8);
+                        new ClsInstanceLog().FunPubUpdateErrorFile(objValidationStatus.StrErrorFileName, Ins.FormId, Ins.DTC, 8);
 
                         lock (_lock)
                         {
-                            new ClsInstanceLog().FunPubUpdateErrorFile(FileName.StrErrorFileName, Ins.FormId, Ins.DTC, 8);
+                            new ClsInstanceLog().FunPubUpdateErrorFile(objValidationStatus.StrErrorFileName, Ins.FormId, Ins.DTC, 8);
                         }
 
                         return;
