@@ -18,7 +18,6 @@ namespace iDEALXBRLGenerationService
     public class Worker : BackgroundService
     {
         private readonly ILogger<Worker> _logger;
-        ClsInstanceLog Ins;
         private static object _lock = new object();
         private string UserId = "WebService";
         public Worker(ILogger<Worker> logger)
@@ -117,9 +116,9 @@ namespace iDEALXBRLGenerationService
                     if (objReturn.PropPubStrName.Contains("PDR2"))
                     {
                         objBankDetailModel = new ClsBankDetailModel();
-                        if (objStagingDoc.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").Count() > 0)
+                        if (objStagingDoc.Descendants("Row").Where(co => co.Attribute("Code").Value == "BankCode").Count() > 0)
                         {
-                            objBankDetailModel.PropPubStrBankCode = objStagingDoc.Descendants("Row").Where(co => (string)co.Attribute("Code").Value == "BankCode").
+                            objBankDetailModel.PropPubStrBankCode = objStagingDoc.Descendants("Row").Where(co => co.Attribute("Code").Value == "BankCode").
                                                                       First().Attribute("Value").Value;
                         }
                         else
@@ -239,7 +238,6 @@ namespace iDEALXBRLGenerationService
                             }
                         }
                     }
-                    DTTempRptDate = new DateTime();
                     // ReportingDate must be present and exactly in yyyy-MM-dd form. Anything else
                     // ends the submission with status 3.
                     if (StagingList == null || StagingList.Count(a => a.PropPubStrCode == "ReportingDate") == 0)
@@ -289,10 +287,7 @@ namespace iDEALXBRLGenerationService
                         string strInpErrorFile = objReturn.PropPubStrName + "_" + new ClsBankDetailModel().FunPubSelectBankDetail().PropPubStrBankCode + "_"
                                                    + Ins.ReportingDate.ToString("dd-MMM-yyyy") + "_" + DateTime.Now.ToString("dd-MM-yy_hh-mm-ss_") + "XBRLError.xml";
                         string strInstanceFolder = Config.Get("RepositoryPath") + Config.Get("InstancePath") + Ins.FormId.ToString() + Path.DirectorySeparatorChar.ToString();
-                        ClsValidateStaging objValidateStaging = new ClsValidateStaging();
-                        int intstageResult = 0;
-
-                        intstageResult = objValidateStaging.FunPubValidateStaging(Ins.FormId, strInpErrorFile, strInstanceFolder, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
+                        int intstageResult = new ClsValidateStaging().FunPubValidateStaging(Ins.FormId, strInpErrorFile, strInstanceFolder, Ins.ReportingDate.ToString("dd-MMM-yyyy"), strInputFilePath);
                         if (intstageResult == 1)
                         {
                             Ins.FunPubUpdateErrorFile(strInpErrorFile, Ins.FormId, Ins.DTC, 3);
@@ -449,7 +444,7 @@ namespace iDEALXBRLGenerationService
                         return;
 
                     }
-                    ClsValidationReturnStatus objValidationStatus = new ClsValidationReturnStatus();
+                    ClsValidationReturnStatus objValidationStatus;
                     // The return's large-validator flag picks the validator. Either way, a
                     // reported error ends the submission with status 8 and the validator's error
                     // file name.
@@ -486,7 +481,7 @@ namespace iDEALXBRLGenerationService
 
                 try
                 {
-                    string strRenderer = string.Empty;
+                    string strRenderer;
 
                     // Form 1007 joins 1009, 1039 and 1021 on the large renderer. Success stores
                     // the renderer's output with status 11, and a failure is recorded as status
